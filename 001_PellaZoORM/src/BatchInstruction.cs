@@ -1,0 +1,9 @@
+using System.Data.SqlClient;
+
+
+
+using PellaZo.Common;
+
+namespace PellaZo.ORM
+{
+}
