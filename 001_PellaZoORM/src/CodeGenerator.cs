@@ -557,8 +557,8 @@ namespace PellaZo.ORM
                         break;
                     case ORMIDGenerateStyle.Increase:
                         // Increasing keys are taken from the engine, keyed by table name and key
-                        // property name.
-                        writer.WriteLine( "         return context.Framework.GenerateIncreaseID( context, " + ToStringValueCode( type.TableName ) + " , " + ToStringValueCode( pi.Name ) + " );" );
+                        // column name.
+                        writer.WriteLine( "         return context.Framework.GenerateIncreaseID( context, " + ToStringValueCode( type.TableName ) + " , " + ToStringValueCode( pi.RuntimeDBFieldName ) + " );" );
                         break;
                 }
             }

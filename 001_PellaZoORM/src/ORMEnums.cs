@@ -34,7 +34,11 @@ namespace PellaZo.ORM
         /// <summary>
         /// Buffer the every object reference
         /// </summary>
-        Both
+        Both,
+        /// <summary>
+        /// Buffer the object references within one operation
+        /// </summary>
+        PerOperation
     }
 
     /// <summary>

@@ -7,6 +7,14 @@ using PellaZo.ORM.DOM;
 namespace PellaZo.ORM
 {
 	public delegate void ORMEventHandler(object sender,ORMEventArgs args);
+
+	public enum ORMEventStyle
+	{
+		Read, Modified,
+		OpenConnection,
+		CloseConnection
+	}
+
 	/// <summary> 
 	/// 事件类 非线程安全
 	/// Raise方法不支持异常处理 错误会中断后续接收对象

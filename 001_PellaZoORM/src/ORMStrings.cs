@@ -53,8 +53,7 @@ namespace PellaZo.ORM {
         }
 
         /// <summary>
-        ///   查找类似 Error:{0}
-        ///Parameter #{1} 类型 {2} 不是 {3} 支持的类型 的本地化字符串。
+        ///   查找类似 Error:{0} 的本地化字符串。
         /// </summary>
         internal static string DynamicCompilerError_Message {
             get {

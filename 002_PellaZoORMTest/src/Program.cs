@@ -31,6 +31,7 @@ namespace PellaZo.ORM.Test {
                    myORM.Config.DebugMode = true;
                    myORM.Config.BufferLevel = ORMBufferLevel.PerOperation;
                    myORM.AddType(typeof(CustomerClass));
+                   myORM.SetHelper(typeof(CustomerClass), new CustomerClassORMTypeMappingHelper());
 
                    // Each time the engine needs a connection, this handler gives it a new one
                    // instead of reusing the first.

@@ -88,7 +88,7 @@ namespace PellaZo.ORM.DOM
                 throw new ArgumentNullException( "contextInstance" );
             }
             context.Command.Parameters.Clear();
-            string[] parts = PellaZo.Common.VariableString.AnalyseVariableString(commandText , "[%" , "%]", false);
+            string[] parts = CodeGenerator.AnalyseVariableString(commandText , "[%" , "%]", false);
             StringBuilder sb = new StringBuilder();
             for (int i = 0; i < parts.Length; i++)
             {

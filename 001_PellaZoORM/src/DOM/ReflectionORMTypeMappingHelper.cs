@@ -440,7 +440,7 @@ namespace PellaZo.ORM.DOM
                 switch (key.IDGenerate.Style)
                 {
                     case ORMIDGenerateStyle.Increase:
-                        return context.Framework.GenerateIncreaseID(context, this.ORMType.TableName, key.Name);
+                        return context.Framework.GenerateIncreaseID(context, this.ORMType.TableName, key.RuntimeDBFieldName);
                     case ORMIDGenerateStyle.CurrentTime:
                         // Local time is used. Without a format the current culture's default
                         // string is returned, so the value depends on the machine's settings.

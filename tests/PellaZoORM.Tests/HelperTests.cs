@@ -1,0 +1,107 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using PellaZo.DataSourceDom;
+using PellaZo.ORM;
+using PellaZo.ORM.DOM;
+using PellaZo.ORM.Test;
+using PellaZo.Script;
+using Xunit;
+
+namespace PellaZoORM.Tests {
+    /// <summary>
+    /// L2 generated helpers, L13 code generator, UpdateValueInfo.Create.
+    /// </summary>
+    public class HelperTests {
+        [Fact]
+        public void GenerateHelperSourceCode_Compiles() {
+            ORMEngine orm = new ORMEngine(null);
+            orm.AddType(typeof(CustomerClass));
+            DynamicCompiler compiler = new DynamicCompiler();
+            compiler.ReferenceAssemblies.Add("System.dll");
+            compiler.ReferenceAssemblies.Add("System.Data.dll");
+            compiler.ReferenceAssemblies.Add("System.Xml.dll");
+            compiler.ReferenceAssemblies.Add(typeof(ORMEngine).Assembly.Location);
+            compiler.ReferenceAssemblies.Add(typeof(OrderClass).Assembly.Location);
+            compiler.SourceCode = "using System; using System.Data; using System.Collections.Generic; using PellaZo.ORM;\nnamespace Generated {\n"
+                + orm.GenerateHelperSourceCode(typeof(OrderClass)) + "\n}";
+
+            Assert.True(compiler.Compile(), compiler.CompilerErrorMessage);
+            Type helper = compiler.ResultAssembly.GetType("Generated.OrderClassORMTypeMappingHelper");
+            Assert.True(typeof(ORMTypeMappingHelper).IsAssignableFrom(helper));
+        }
+
+        [Fact]
+        public void GetHelper_FillsAnInstanceAndGetsAndSetsProperties() {
+            ORMEngine orm = new ORMEngine(null);
+            orm.AddType(typeof(CustomerClass));
+            ORMTypeMappingHelper helper = orm.GetHelper(typeof(OrderClass));
+            DataTable table = new DataTable();
+            table.Columns.Add("OrderID", typeof(long));
+            table.Columns.Add("ShipName", typeof(string));
+            table.Columns.Add("OrderDate", typeof(string));
+            table.Columns.Add("CustomerID", typeof(string));
+            table.Rows.Add(7L, "Ship", "2026-05-01", "BLUEF");
+            IDataReader reader = table.CreateDataReader();
+            reader.Read();
+            List<RelationPropertyValue> relations = new List<RelationPropertyValue>();
+
+            OrderClass order = (OrderClass)helper.CreateInstance();
+            Assert.True(helper.FillInstance(new ORMContext(orm), reader, order, relations));
+            Assert.Equal(7, order.OrderID);
+            Assert.Equal("Ship", order.ShipName);
+            Assert.Equal(new DateTime(2026, 5, 1), order.OrderDate);
+            Assert.Equal("BLUEF", Assert.Single(relations).Value);
+            Assert.Equal(7L, helper.GetDBValue(reader, "OrderID"));
+            helper.SetPropertyValue(order, "Freight", "2.5");
+            Assert.Equal(2.5m, helper.GetPropertyValue(order, "freight"));
+            Assert.Throws<NotSupportedException>(() => helper.GetPropertyValue(order, "Missing"));
+        }
+
+        [Fact]
+        public void CompileError_ThrowsOrLeavesNoHelper() {
+            ORMEngine orm = new ORMEngine(null);
+            orm.AddType(typeof(SealedSample));
+            Exception error = Assert.Throws<Exception>(() => orm.GetHelper(typeof(SealedSample)));
+            Assert.StartsWith("Error:", error.Message);
+            Assert.Contains("SealedSample", error.Message);
+
+            orm.Config.ThrowDynamicCompilerError = false;
+            Assert.Throws<KeyNotFoundException>(() => orm.GetHelper(typeof(SealedSample)));
+        }
+
+        [Fact]
+        public void GenareteCode2_WritesEachLineAsWriteLine() {
+            string input = Path.GetTempFileName();
+            string output = Path.GetTempFileName();
+            File.WriteAllText(input, "a\"b\\\nplain\n");
+            CodeGenerator.GenareteCode2(input, output);
+
+            Assert.Equal(new[] { "writer.WriteLine(\"a\\\"b\\\\\");", "writer.WriteLine(\"plain\");" }, File.ReadAllLines(output));
+            File.Delete(input);
+            File.Delete(output);
+        }
+
+        [Fact]
+        public void AnalyseVariableString_SplitsAtMarkers() {
+            Assert.Equal(new[] { "Hi ", "=x", "!" }, CodeGenerator.AnalyseVariableString("Hi <%=x%>!", "<%", "%>", true));
+            Assert.Equal(new[] { "", "a", "", "b" }, CodeGenerator.AnalyseVariableString("[%a%][%b%]", "[%", "%]", false));
+            Assert.Equal(new[] { "no markers" }, CodeGenerator.AnalyseVariableString("no markers", "[%", "%]", false));
+            Assert.Equal(new[] { "x", "", "y" }, CodeGenerator.AnalyseVariableString("x[%%]y", "[%", "%]", true));
+            Assert.Equal(new[] { "x[%%]y" }, CodeGenerator.AnalyseVariableString("x[%%]y", "[%", "%]", false));
+        }
+
+        [Fact]
+        public void UpdateValueInfoCreate_ParsesTableFieldAndRefusesTwoTables() {
+            UpdateValueInfo info = UpdateValueInfo.Create(" Customers.City ", "Customers.CustomerID", "BLUEF", "Leeds");
+            Assert.Equal("Customers", info.TableName);
+            Assert.Equal("City", info.FieldName);
+            Assert.Equal("CustomerID", info.KeyFieldName);
+            Assert.Equal("BLUEF", info.KeyValue);
+            Assert.Equal("Leeds", info.Value);
+            Assert.Null(UpdateValueInfo.Create("Customers.City", "Orders.OrderID", "1", "x"));
+            Assert.Null(UpdateValueInfo.Create("City", "CustomerID", "1", "x"));
+        }
+    }
+}
