@@ -178,7 +178,7 @@ namespace PellaZo.ORM
                             // For a key-list relation, the related collection is reduced to its
                             // list of child key values by GetKeyValueList in the base class.
                             valueExpression = instanceName + "." + pi.Name 
-                                + " == null ? ( object) DBNull.Value : ( object )base.GetKeyValueList( "
+                                + " == null ? ( object) DBNull.Value : ( object )base.GetKeyValueList( context , "
                                 + instanceName + "." + pi.Name + ", \"" 
                                 + relation.ChildProperty.Name + "\")";
                         }

@@ -927,7 +927,7 @@ namespace PellaZo.ORM
                         else if (keyProperty != null)
                         {
                             StringBuilder sql = new StringBuilder();
-                            sql.Append(helper2.SelectCommandText + " Where " + keyProperty.RuntimeDBFieldName + " In ( ");
+                            sql.Append(this.GetHelper(type).SelectCommandText + " Where " + keyProperty.RuntimeDBFieldName + " In ( ");
                             context.Command.Parameters.Clear();
                             // The value is read as a comma-separated key list. Each item is
                             // trimmed, and surrounding single quotes are stripped with doubled

@@ -106,8 +106,8 @@ namespace PellaZo.ORM.Test {
 
          switch (propertyName.Trim().ToLower()) {
             case "orders":
-               // @ID is bound to the customer key queued in FillInstance.
-               return "Select CustomerID , EmployeeID , OrderDate , RequireDate , ShippedDate , ShipVia , Freight , ShipName , ShipAddress , ShipCity , ShipRegion , ShipPostalCode , ShipCountry From Orders Where CustomerID = @ID";
+               // [%@ID%] becomes the parameter @ID, bound to the customer's key.
+               return "Select CustomerID , EmployeeID , OrderDate , RequireDate , ShippedDate , ShipVia , Freight , ShipName , ShipAddress , ShipCity , ShipRegion , ShipPostalCode , ShipCountry From Orders Where CustomerID = [%@ID%]";
          }
 
          return null;
@@ -274,6 +274,9 @@ namespace PellaZo.ORM.Test {
                break;
             case "website":
                Customer.WebSite = Convert.ToString(Value);
+               break;
+            case "orders":
+               Customer.Orders = (List<OrderClass>)Value;
                break;
             default:
                throw new NotSupportedException(propertyName);

@@ -4,6 +4,7 @@ using System.Data.OleDb;
 using System.IO;
 using PellaZo.ORM;
 using PellaZo.ORM.Test;
+using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
@@ -50,6 +51,17 @@ namespace PellaZoORM.Tests {
 
         public void Dispose() {
             File.Delete(FileName);
+        }
+    }
+
+    /// <summary>
+    /// Tests that work on a fresh copy of the SkyDemo data, one for each test class.
+    /// </summary>
+    public abstract class DatabaseTests : IClassFixture<SkyDemoDatabase> {
+        protected readonly SkyDemoDatabase myDatabase;
+
+        protected DatabaseTests(SkyDemoDatabase database) {
+            myDatabase = database;
         }
     }
 }

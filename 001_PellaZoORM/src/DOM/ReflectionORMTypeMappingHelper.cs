@@ -181,7 +181,7 @@ namespace PellaZo.ORM.DOM
                     // For one-to-many the property type is a collection, so the child type is its
                     // element type, for example Order for a List of Order.
                     Type child = property.PropertyType;
-                    if (property.Relation.Style == ORMRelationStyle.OneToMany)
+                    if (property.Relation.RuntimeStyle == ORMRelationStyle.OneToMany || property.Relation.RuntimeStyle == ORMRelationStyle.OneToManyWithKeyList)
                     {
                         child = CollectionTypeHelper.GetElementType(property.PropertyType);
                     }
