@@ -178,8 +178,8 @@ namespace PellaZo.ORM.DOM
                     {
                         throw new InvalidOperationException("Owner is null");
                     }
-                    // For one-to-many the property type is a collection, so the child type is its
-                    // element type, for example Order for a List of Order.
+                    // For one-to-many and key-list relations the property type is a collection, so
+                    // the child type is its element type, for example Order for a List of Order.
                     Type child = property.PropertyType;
                     if (property.Relation.RuntimeStyle == ORMRelationStyle.OneToMany || property.Relation.RuntimeStyle == ORMRelationStyle.OneToManyWithKeyList)
                     {
