@@ -60,6 +60,19 @@ namespace PellaZoORM.Tests {
         }
 
         [Fact]
+        public void SetHelper_TakesThePlaceOfTheCompiledHelper() {
+            ORMEngine orm = new ORMEngine(null);
+            orm.AddType(typeof(CustomerClass));
+            CustomerClassORMTypeMappingHelper helper = new CustomerClassORMTypeMappingHelper();
+            orm.SetHelper(typeof(CustomerClass), helper);
+
+            Assert.Same(helper, orm.GetHelper(typeof(CustomerClass)));
+            Assert.Same(orm.Project.Types[typeof(CustomerClass)], helper.ORMType);
+            Assert.Same(orm, orm.GetHelper(typeof(OrderClass)).Framework);
+            Assert.Throws<NotSupportedException>(() => orm.SetHelper(typeof(string), helper));
+        }
+
+        [Fact]
         public void CompileError_ThrowsOrLeavesNoHelper() {
             ORMEngine orm = new ORMEngine(null);
             orm.AddType(typeof(SealedSample));
