@@ -13,6 +13,7 @@ namespace PellaZoORM.Tests {
     /// </summary>
     public class DemoProgramTests : DatabaseTests {
         private static readonly Type Program = typeof(frmMain).Assembly.GetType("PellaZo.ORM.Test.Program");
+
         public DemoProgramTests(SkyDemoDatabase database) : base(database) {
         }
 

@@ -90,7 +90,7 @@ namespace PellaZo.Script
         {
             _ResultAssembly = null;
             _CompilerErrorMessage = null;
-            using( CodeDomProvider provider = CodeDomProvider.CreateProvider( "CSharp" ) )
+            using( CodeDomProvider provider = CodeDomProvider.CreateProvider( _Language.ToString() ) )
             {
                 string[] references = new string[ _ReferenceAssemblies.Count ];
                 _ReferenceAssemblies.CopyTo( references , 0 );
