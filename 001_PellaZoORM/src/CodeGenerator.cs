@@ -72,6 +72,8 @@ namespace PellaZo.ORM
                     result.Append( "\\n" );
                 else if( ch == '\"' )
                     result.Append( "\\\"" );
+                else if( ch == '\\' )
+                    result.Append( "\\\\" );
                 else
                     result.Append( ch );
             }
@@ -219,8 +221,8 @@ namespace PellaZo.ORM
 
         /// <summary>
         /// Emits a subclass of ORMTypeMappingHelper for one mapped type. It reads rows without
-        /// reflection, builds commands, and wraps the type in a _Temp subclass that loads related
-        /// records on demand.
+        /// reflection, builds commands, and, when a property is delay-loaded, wraps the type in a
+        /// _Temp subclass that loads related records on demand.
         /// </summary>
         public static string GenerateClassCode( ORMContext context , PellaZo.ORM.DOM.ORMTypeInfo type, List<Type> referenceTypes)
         {
@@ -236,7 +238,7 @@ namespace PellaZo.ORM
             string instanceTypeFullName = ToTypeNameCode( type.InstanceType , true );
             string instanceTypeName = ToTypeNameCode( type.InstanceType , false );
 
-            bool existDelayLoadProperties = true;
+            bool existDelayLoadProperties = false;
             foreach( PellaZo.ORM.DOM.ORMPropertyInfo pi in type.Properties )
             {
                 if( pi.DelayLoad )
@@ -535,6 +537,7 @@ namespace PellaZo.ORM
                         }
                         break;
                     case ORMIDGenerateStyle.Custom:
+                        writer.WriteLine( "      return null ;" );
                         break;
                     case ORMIDGenerateStyle.GUID:
                         if( Util.HasContent( pi.IDGenerate.Format ) )
@@ -993,7 +996,7 @@ namespace PellaZo.ORM
                 {
                     string staticText = items[ iCount ];
                     sbCode.AppendLine();
-                    sbCode.AppendLine( "Writer.Write(\"" );
+                    sbCode.Append( "Writer.Write(\"" );
                     foreach( char c in staticText )
                     {
                         if( c == '\\' )
@@ -1006,18 +1009,18 @@ namespace PellaZo.ORM
                         }
                         else if( c == '\r' )
                         {
-                            sbCode.Append( "\\\r" );
+                            sbCode.Append( "\\r" );
                         }
                         else if( c == '\n' )
                         {
-                            sbCode.Append( "\\\n" );
+                            sbCode.Append( "\\n" );
                         }
                         else
                         {
                             sbCode.Append( c );
                         }
                     }
-                    sbCode.AppendLine( "\";" );
+                    sbCode.AppendLine( "\");" );
                 }
                 else
                 {
@@ -1029,7 +1032,7 @@ namespace PellaZo.ORM
                     }
                     else if( variableText.Trim().StartsWith( "=" ) )
                     {
-                        sbCode.AppendLine( "Writer.Write(" + variableText + ");" );
+                        sbCode.AppendLine( "Writer.Write(" + variableText.Trim().Substring( 1 ) + ");" );
                     }
                     else
                     {

@@ -122,7 +122,7 @@ namespace PellaZo.ORM
 			}
 
 			//尝试获取类型Add方法
-			MethodInfo[] methods = CollectionType.GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+			MethodInfo[] methods = CollectionType.GetMethods(BindingFlags.Public | BindingFlags.Instance);
 			foreach(MethodInfo method in methods)
 			{
 				if(method.Name == "Add")

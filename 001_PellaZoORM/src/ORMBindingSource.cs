@@ -152,28 +152,38 @@ namespace PellaZo.ORM
         /// </summary>
         public  override void ApplySort (ListSortDescriptionCollection  sorts)
         {
-            int count = this.Count;
-            for (int i = 0; i < count; i++)
+            bool logItemChange = this.LogItemChange;
+            // Swaps during the sort change no item, so they are not logged as changes.
+            this.LogItemChange = false;
+            try
             {
-                for (int x = count - 1; x > i; x--)
+                int count = this.Count;
+                for (int i = 0; i < count; i++)
                 {
-                    object before = this[x - 1];
-                    object current = this[x];
-                    foreach (ListSortDescription item in sorts)
+                    for (int x = count - 1; x > i; x--)
                     {
-                        int result = this.CompareItem(before, current, item.PropertyDescriptor, item.SortDirection);
-                        if (result > 0)
+                        object before = this[x - 1];
+                        object current = this[x];
+                        foreach (ListSortDescription item in sorts)
                         {
-                            this[x - 1] = current;
-                            this[x] = before;
-                            break;
-                        }
-                        else if (result < 0)
-                        {
-                            break;
+                            int result = this.CompareItem(before, current, item.PropertyDescriptor, item.SortDirection);
+                            if (result > 0)
+                            {
+                                this[x - 1] = current;
+                                this[x] = before;
+                                break;
+                            }
+                            else if (result < 0)
+                            {
+                                break;
+                            }
                         }
                     }
                 }
+            }
+            finally
+            {
+                this.LogItemChange = logItemChange;
             }
 
         }
@@ -183,21 +193,31 @@ namespace PellaZo.ORM
         /// </summary>
         public override void ApplySort(PropertyDescriptor property, ListSortDirection sort)
         {
-            int count = this.Count;
-            for (int i = 0; i < count; i++)
+            bool logItemChange = this.LogItemChange;
+            // Swaps during the sort change no item, so they are not logged as changes.
+            this.LogItemChange = false;
+            try
             {
-                for (int x = count - 1; x > i; x--)
+                int count = this.Count;
+                for (int i = 0; i < count; i++)
                 {
-                    object before = this[x - 1];
-                    object current = this[x];
-                    int result = this.CompareItem(before, current, property, sort);
-                    if (result > 0)
+                    for (int x = count - 1; x > i; x--)
                     {
-                        this[x - 1] = current;
-                        this[x] = before;
-                    }
+                        object before = this[x - 1];
+                        object current = this[x];
+                        int result = this.CompareItem(before, current, property, sort);
+                        if (result > 0)
+                        {
+                            this[x - 1] = current;
+                            this[x] = before;
+                        }
 
+                    }
                 }
+            }
+            finally
+            {
+                this.LogItemChange = logItemChange;
             }
         }
         /// <summary>

@@ -32,7 +32,7 @@ namespace PellaZo.ORM
             {
                 if( myInstance is System.Collections.IEnumerable )
                 {
-                    System.Collections.CollectionBase col = (System.Collections.CollectionBase)myInstance;
+                    System.Collections.ICollection col = (System.Collections.ICollection)myInstance;
                     object[] list = new object[col.Count];
                     int i = 0;
                     foreach( object o in col )

@@ -134,14 +134,17 @@ namespace PellaZo.ORM
         /// </summary>
         public ORMTypeMappingHelper GetHelper(ORMTypeInfo info)
         {
-            if (this.myMappingHelpers.ContainsKey(info))
+            lock (this.myMappingHelpers)
             {
+                if (this.myMappingHelpers.ContainsKey(info))
+                {
+                    return this.myMappingHelpers[info];
+                }
+                this.BuildHelpers();
+                // If compilation failed and ThrowDynamicCompilerError is off, the helper is still
+                // absent here and the indexer throws KeyNotFoundException.
                 return this.myMappingHelpers[info];
             }
-            this.BuildHelpers();
-            // If compilation failed and ThrowDynamicCompilerError is off, the helper is still
-            // absent here and the indexer throws KeyNotFoundException.
-            return this.myMappingHelpers[info];
         }
 
         /// <summary>
@@ -954,6 +957,12 @@ namespace PellaZo.ORM
                                 // within the In list.
                                 ORMDBCommand.AppendParameterSQL(sql, keyProperty.RuntimeDBFieldName + keyCount, key, this.Config.ParameterStyle, context.Command);
                                 keyCount++;
+                            }
+                            // With no keys, In ( NULL ) matches no row, so the owner gets an
+                            // empty collection.
+                            if (keyCount == 0)
+                            {
+                                sql.Append("NULL");
                             }
                             sql.Append(" )");
                             context.Command.CommandText = sql.ToString();

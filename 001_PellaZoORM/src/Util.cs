@@ -16,10 +16,12 @@ namespace PellaZo.ORM
         public static string Contanct(string[] items,string spliter)
         {
             StringBuilder sb = new StringBuilder();
+            bool first = true;
             foreach (string s in items)
             {
-                if (sb.Length > 0)
+                if (!first)
                     sb.Append(spliter);
+                first = false;
                 sb.Append(s);
             }
             return sb.ToString();

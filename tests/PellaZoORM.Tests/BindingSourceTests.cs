@@ -54,6 +54,7 @@ namespace PellaZoORM.Tests {
             ORMEngine orm = myDatabase.CreateEngine();
             ORMBindingSource source = orm.CreateBindingSource(typeof(OrderClass), orm.ReadAllInstances(typeof(OrderClass)));
             PropertyDescriptor freight = TypeDescriptor.GetProperties(typeof(OrderClass))["Freight"];
+            source.LogItemChange = true;
             source.ApplySort(freight, ListSortDirection.Descending);
             Assert.Equal(new[] { 10003, 10004, 10001, 10002 }, source.Cast<OrderClass>().Select(o => o.OrderID));
 
@@ -62,6 +63,7 @@ namespace PellaZoORM.Tests {
                 new ListSortDescription(freight, ListSortDirection.Ascending) });
             source.ApplySort(sorts);
             Assert.Equal(new[] { 10001, 10004, 10002, 10003 }, source.Cast<OrderClass>().Select(o => o.OrderID));
+            Assert.False(source.Modified);
         }
     }
 }

@@ -36,10 +36,13 @@ namespace PellaZoORM.Tests {
         public void GetHelper_FillsAnInstanceAndGetsAndSetsProperties() {
             ORMEngine orm = new ORMEngine(null);
             orm.AddType(typeof(CustomerClass));
+            orm.AddType(typeof(AttributeSample));
+            orm.Project.Types[typeof(OrderClass)].Properties["ShipName"].ComparabilityDBFieldName = "Ship";
             ORMTypeMappingHelper helper = orm.GetHelper(typeof(OrderClass));
+            Assert.Equal("Select ShipName From Orders Where ShipName <> 'C:\\'", orm.GetHelper(typeof(AttributeSample)).GetPropertyCommandText("ShipName"));
             DataTable table = new DataTable();
             table.Columns.Add("OrderID", typeof(long));
-            table.Columns.Add("ShipName", typeof(string));
+            table.Columns.Add("Ship", typeof(string));
             table.Columns.Add("OrderDate", typeof(string));
             table.Columns.Add("CustomerID", typeof(string));
             table.Rows.Add(7L, "Ship", "2026-05-01", "BLUEF");
@@ -48,12 +51,15 @@ namespace PellaZoORM.Tests {
             List<RelationPropertyValue> relations = new List<RelationPropertyValue>();
 
             OrderClass order = (OrderClass)helper.CreateInstance();
+            Assert.Equal(typeof(OrderClass), order.GetType());
             Assert.True(helper.FillInstance(new ORMContext(orm), reader, order, relations));
             Assert.Equal(7, order.OrderID);
             Assert.Equal("Ship", order.ShipName);
             Assert.Equal(new DateTime(2026, 5, 1), order.OrderDate);
             Assert.Equal("BLUEF", Assert.Single(relations).Value);
             Assert.Equal(7L, helper.GetDBValue(reader, "OrderID"));
+            Assert.Equal("Ship", helper.GetDBValue(reader, "ShipName"));
+            Assert.Equal(DBNull.Value, helper.GetDBValue(reader, "EmployeeID"));
             helper.SetPropertyValue(order, "Freight", "2.5");
             Assert.Equal(2.5m, helper.GetPropertyValue(order, "freight"));
             Assert.Throws<NotSupportedException>(() => helper.GetPropertyValue(order, "Missing"));
@@ -75,13 +81,13 @@ namespace PellaZoORM.Tests {
         [Fact]
         public void CompileError_ThrowsOrLeavesNoHelper() {
             ORMEngine orm = new ORMEngine(null);
-            orm.AddType(typeof(SealedSample));
-            Exception error = Assert.Throws<Exception>(() => orm.GetHelper(typeof(SealedSample)));
+            orm.AddType(typeof(InternalSample));
+            Exception error = Assert.Throws<Exception>(() => orm.GetHelper(typeof(InternalSample)));
             Assert.StartsWith("Error:", error.Message);
-            Assert.Contains("SealedSample", error.Message);
+            Assert.Contains("InternalSample", error.Message);
 
             orm.Config.ThrowDynamicCompilerError = false;
-            Assert.Throws<KeyNotFoundException>(() => orm.GetHelper(typeof(SealedSample)));
+            Assert.Throws<KeyNotFoundException>(() => orm.GetHelper(typeof(InternalSample)));
         }
 
         [Fact]

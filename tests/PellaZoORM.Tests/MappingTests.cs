@@ -24,6 +24,11 @@ namespace PellaZoORM.Tests {
             Assert.Equal("Customer", orders.Relation.ChildPropertyName);
             Assert.Equal(ORMRelationStyle.OneToOne, order.Properties["Customer"].Relation.RuntimeStyle);
             Assert.Equal("CustomerID", order.Properties["Customer"].Relation.ParentPropertyName);
+
+            // A collection class that inherits its Add method.
+            orm = new ORMEngine(null);
+            orm.AddType(typeof(CustomerOrderList));
+            Assert.NotNull(orm.Project.Types[typeof(OrderClass)]);
         }
 
         [Fact]
@@ -37,8 +42,9 @@ namespace PellaZoORM.Tests {
             Assert.Equal("N", type.KeyProperty.IDGenerate.Format);
             Assert.Null(type.Properties["Note"]);
             Assert.True(type.Properties["EmployeeID"].DBReadonly);
-            Assert.Equal("Select ShipName From Orders", type.Properties["ShipName"].CommandText);
+            Assert.Equal("Select ShipName From Orders Where ShipName <> 'C:\\'", type.Properties["ShipName"].CommandText);
             Assert.Equal("Owner", type.Properties["ShipName"].CopyThisReferenceTarget);
+            Assert.Equal("ShipCity", type.Properties["ShipCity"].DBFieldName);
         }
 
         [Fact]
@@ -48,6 +54,8 @@ namespace PellaZoORM.Tests {
             Assert.Contains("Property Must be a virtual override", delay.Message);
             Exception relation = Assert.Throws<NotSupportedException>(() => orm.AddType(typeof(PrimitiveRelation)));
             Assert.Contains("不支持该方法调用", relation.Message);
+            // With its style given, a relation on a value type maps as a plain column.
+            Assert.False(orm.AddType(typeof(ValueTypeRelation)).Properties["Value"].HasRelation);
         }
 
         [Fact]

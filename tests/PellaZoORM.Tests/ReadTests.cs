@@ -43,6 +43,7 @@ namespace PellaZoORM.Tests {
             condition.Country = "China";
             Assert.Equal(new[] { "KITEW" }, IDs(orm.ReadInstancesByCondition(condition, new[] { "country" })));
             Assert.Equal(4, orm.ReadInstancesByCondition(condition, new string[0]).Length);
+            Assert.Empty(orm.ReadInstancesByCondition(new OrderClass(), new[] { "Customer" }));
         }
 
         [Fact]

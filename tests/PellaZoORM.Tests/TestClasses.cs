@@ -19,9 +19,12 @@ namespace PellaZoORM.Tests {
         [ORMReadonly]
         public int EmployeeID { get; set; }
 
-        [ORMCommandText("Select ShipName From Orders")]
+        [ORMCommandText("Select ShipName From Orders Where ShipName <> 'C:\\'")]
         [ORMCopyThisReference("Owner")]
         public string ShipName { get; set; }
+
+        [ORMField("")]
+        public string ShipCity { get; set; }
     }
 
     /// <summary>
@@ -46,6 +49,13 @@ namespace PellaZoORM.Tests {
         [ORMKeyField]
         [ORMIDGenerate(ORMIDGenerateStyle.GUID, "N")]
         public string OrderID { get; set; }
+    }
+
+    [ORMType("Orders")]
+    public class CustomOrder {
+        [ORMKeyField]
+        [ORMIDGenerate(ORMIDGenerateStyle.Custom)]
+        public int OrderID { get; set; }
     }
 
     [ORMType("Orders")]
@@ -96,7 +106,20 @@ namespace PellaZoORM.Tests {
         public List<OrderClass> Orders { get; set; }
     }
 
-    public sealed class SealedSample {
+    public class OrderList : List<OrderClass> {
+    }
+
+    [ORMType("Customers")]
+    public class CustomerOrderList {
+        [ORMKeyField]
+        [ORMField("CustomerID")]
+        public string ID { get; set; }
+
+        [ORMRelation(ORMRelationStyle.OneToMany, "Customer")]
+        public OrderList Orders { get; set; }
+    }
+
+    internal class InternalSample {
         [ORMKeyField]
         public int ID { get; set; }
     }
@@ -108,6 +131,11 @@ namespace PellaZoORM.Tests {
 
     public class PrimitiveRelation {
         [ORMRelation]
+        public int Value { get; set; }
+    }
+
+    public class ValueTypeRelation {
+        [ORMRelation(ORMRelationStyle.OneToOne)]
         public int Value { get; set; }
     }
 }

@@ -92,8 +92,7 @@ namespace PellaZo.ORM.DOM
         }
 
         /// <summary>
-        /// Relinks every relation in every registered type; it expects each related type to be
-        /// registered already, because a missing one leaves t null.
+        /// Relinks every relation in every registered type whose related type is registered.
         /// </summary>
         public void UpdateState()
         {
@@ -119,6 +118,10 @@ namespace PellaZo.ORM.DOM
                             {
                                 t = Types[propInfo.PropertyType];
                             }
+                            // A relation that AddType did not follow, such as one on a value
+                            // type, has no registered child type and is left unlinked.
+                            if (t == null)
+                                continue;
                             propInfo.Relation.ChildProperty = t.Properties.GetByName(propInfo.Relation.ChildPropertyName);
                             // When ChildPropertyName matches no property of the child type, the
                             // relation falls back to that type's key property.

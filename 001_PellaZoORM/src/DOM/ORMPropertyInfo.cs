@@ -424,7 +424,7 @@ namespace PellaZo.ORM.DOM
 			{
 				// HasRelation already guarantees PropertyType is non-null.
 				System.Type elementType = PropertyType;
-				if (Relation.Style == ORMRelationStyle.OneToMany)
+				if (Relation.Style == ORMRelationStyle.OneToMany && CollectionTypeHelper.IsCollectionType(elementType))
 				{
 					// For OneToMany the collection's element type is shown, e.g.
 					// "Orders:OneToMany[ID->Order.CustomerID]".

@@ -209,7 +209,7 @@ namespace PellaZo.ORM.DOM
 				orpInfo.PropertyInfo = propInfo;
 				orpInfo.DBFieldName = propInfo.Name;
 				ORMFieldAttribute fieldAttr = (ORMFieldAttribute)Attribute.GetCustomAttribute(propInfo,typeof(ORMFieldAttribute),true);
-				if ( fieldAttr != null )
+				if ( fieldAttr != null && Util.HasContent(fieldAttr.FieldName) )
 				{
 					orpInfo.DBFieldName = fieldAttr.FieldName;
 				}
@@ -263,8 +263,7 @@ namespace PellaZo.ORM.DOM
 				{
 					orpInfo.DBReadonly = true;
 				}
-				// Repeated lookup so an empty FieldName does not clear the name; the earlier
-				// assignment may have set it to null or empty.
+				// Repeated lookup; an empty FieldName leaves the name as it is.
 				fieldAttr = (ORMFieldAttribute)Attribute.GetCustomAttribute(propInfo,typeof(ORMFieldAttribute),true);
 				if ( fieldAttr != null )
 				{

@@ -207,7 +207,7 @@ namespace PellaZo.ORM.DOM
                 ORMRelationStyle style = prop.Relation.RuntimeStyle ;
                 if( style == ORMRelationStyle.OneToOne )
                 {
-                    if( prop.Relation.ChildProperty != null ) 
+                    if( prop.Relation.ChildProperty != null && obj != null ) 
                     {
                         ORMTypeMappingHelper dummy = context.Framework.GetHelper( obj.GetType() );
                         if( dummy != null )
@@ -232,7 +232,7 @@ namespace PellaZo.ORM.DOM
                     ORMPropertyInfo pinfo = prop.Relation.ChildProperty ;
 
                     StringBuilder sb = new StringBuilder();
-                    foreach( object o in ( obj as System.Collections.IEnumerable ) )
+                    foreach( object o in ( obj as System.Collections.IEnumerable ) ?? new object[ 0 ] )
                     {
                         if( sb.Length > 0 )
                         {
@@ -296,7 +296,7 @@ namespace PellaZo.ORM.DOM
         /// <returns>主字段名称、次字段名称的值，如果皆不存在则返回 System.DBNull.Value</returns>
         protected object InnerGetDBValue( IDataReader reader , string fieldName , string comparabilityFieldName , string comparabilityFieldName2 )
         {
-            int intOrd = reader.GetOrdinal( fieldName );
+            int intOrd = GetOrdinal( reader , fieldName );
             if( intOrd >= 0 )
             {
                 return reader.GetValue( intOrd )  ;
@@ -305,7 +305,7 @@ namespace PellaZo.ORM.DOM
             {
                 if( comparabilityFieldName != null )
                 {
-                    intOrd = reader.GetOrdinal( comparabilityFieldName );
+                    intOrd = GetOrdinal( reader , comparabilityFieldName );
                     if( intOrd >= 0 )
                     {
                         return reader.GetValue( intOrd )  ;
@@ -313,7 +313,7 @@ namespace PellaZo.ORM.DOM
                 }
                 if( comparabilityFieldName2 != null )
                 {
-                    intOrd = reader.GetOrdinal( comparabilityFieldName2 );
+                    intOrd = GetOrdinal( reader , comparabilityFieldName2 );
                     if( intOrd >= 0 )
                     {
                         return reader.GetValue( intOrd )  ;
@@ -321,6 +321,21 @@ namespace PellaZo.ORM.DOM
                 }
                 return System.DBNull.Value ;
             }
+        }
+
+        /// <summary>
+        /// The ordinal of the named column, ignoring case, or -1 when the reader has no such column.
+        /// </summary>
+        private static int GetOrdinal( IDataReader reader , string fieldName )
+        {
+            for( int iCount = 0 ; iCount < reader.FieldCount ; iCount ++ )
+            {
+                if( string.Compare( reader.GetName( iCount ) , fieldName , true ) == 0 )
+                {
+                    return iCount ;
+                }
+            }
+            return -1 ;
         }
 
 #region 数据操作

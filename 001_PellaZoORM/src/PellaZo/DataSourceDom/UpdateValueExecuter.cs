@@ -76,7 +76,7 @@ namespace PellaZo.DataSourceDom
                         UpdateValueInfo item = (UpdateValueInfo)myFields[tmpInt];
                         if( string.Compare( keyItem.KeyFieldName , item.KeyFieldName , true) == 0 &&
                             string.Compare( keyItem.TableName , item.TableName , true ) == 0 &&
-                            string.Compare( keyItem.KeyValue , item.KeyValue , true ) == 0)
+                            string.Compare( keyItem.KeyValue , item.KeyValue , false ) == 0)
                         {
                             tblFields = (ArrayList)myKeys[keyItem];
                             tblFields.Add( item ) ;
