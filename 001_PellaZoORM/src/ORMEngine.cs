@@ -172,14 +172,14 @@ namespace PellaZo.ORM
                 // A fresh namespace per compile keeps generated class names from clashing with
                 // types from earlier compiles. It is also how the generated types are told apart
                 // from the rest of the result assembly below.
-                string text = "NS" + Guid.NewGuid().ToString("N");
+                string nameSpace = "NS" + Guid.NewGuid().ToString("N");
                 ORMContext context = new ORMContext(this);
                 // The generator appends to referenceTypes every type the generated code depends
                 // on. Their assemblies are added as references below.
-                compiler.SourceCode = CodeGenerator.GenerateClassesCode(context, (ORMTypeInfo[]) list.ToArray(typeof(ORMTypeInfo)), text, referenceTypes);
-                // base.GetType() is the runtime type, so a subclass of ORMEngine living in another
+                compiler.SourceCode = CodeGenerator.GenerateClassesCode(context, (ORMTypeInfo[]) list.ToArray(typeof(ORMTypeInfo)), nameSpace, referenceTypes);
+                // GetType() is the runtime type, so a subclass of ORMEngine living in another
                 // assembly is referenced too.
-                referenceTypes.Add(base.GetType());
+                referenceTypes.Add(this.GetType());
                 referenceTypes.Add(typeof(ORMEngine));
                 foreach (Type type in referenceTypes)
                 {
@@ -193,19 +193,19 @@ namespace PellaZo.ORM
                 }
                 if (compiler.Compile())
                 {
-                    foreach (Type type2 in compiler.ResultAssembly.GetTypes())
+                    foreach (Type compiledType in compiler.ResultAssembly.GetTypes())
                     {
-                        if (type2.Namespace == text)
+                        if (compiledType.Namespace == nameSpace)
                         {
                             foreach (ORMTypeInfo current in list)
                             {
                                 // The generated class name must follow this pattern, the type-name
                                 // code plus "ORMTypeMappingHelper". Otherwise the type gets no
                                 // helper.
-                                string str2 = CodeGenerator.ToTypeNameCode(current.InstanceType, false) + "ORMTypeMappingHelper";
-                                if (type2.Name == str2)
+                                string helperName = CodeGenerator.ToTypeNameCode(current.InstanceType, false) + "ORMTypeMappingHelper";
+                                if (compiledType.Name == helperName)
                                 {
-                                    ORMTypeMappingHelper helper = (ORMTypeMappingHelper) Activator.CreateInstance(type2);
+                                    ORMTypeMappingHelper helper = (ORMTypeMappingHelper) Activator.CreateInstance(compiledType);
                                     helper.Framework = this;
                                     helper.ORMType = current;
                                     // Each compiled class is matched to at most one type info; the
@@ -313,8 +313,7 @@ namespace PellaZo.ORM
 
         public ORMTypeInfo AddType(Type instanceType)
         {
-            ORMTypeInfo info = this.Project.AddType(instanceType);
-            return info;
+            return this.Project.AddType(instanceType);
         }
 
         public ORMDataBase DataBase 
@@ -454,25 +453,24 @@ namespace PellaZo.ORM
                 tableName = tableName.Trim().ToLower();
                 if (this.myIncreaseIDs.ContainsKey(tableName))
                 {
-                    int num = this.myIncreaseIDs[tableName];
-                    num++;
-                    this.myIncreaseIDs[tableName] = num;
-                    return num;
+                    int id = this.myIncreaseIDs[tableName];
+                    id++;
+                    this.myIncreaseIDs[tableName] = id;
+                    return id;
                 }
-                string str = "Select Max( " + keyFieldName + " ) + 1 From " + tableName;
-                context.Command.CommandText = str;
+                context.Command.CommandText = "Select Max( " + keyFieldName + " ) + 1 From " + tableName;
                 // The context's command is reused, so old parameters must be cleared before the
                 // scalar query.
                 context.Command.Parameters.Clear();
                 this.BeforeExecuteCommand(context, context.Command);
-                int num2 = 1;
-                object obj2 = context.Command.ExecuteScalar();
-                if ((obj2 != null) && (!DBNull.Value.Equals(obj2)))
+                int firstID = 1;
+                object max = context.Command.ExecuteScalar();
+                if ((max != null) && (!DBNull.Value.Equals(max)))
                 {
-                    num2 = Convert.ToInt32(obj2);
+                    firstID = Convert.ToInt32(max);
                 }
-                this.myIncreaseIDs[tableName] = num2;
-                return num2;
+                this.myIncreaseIDs[tableName] = firstID;
+                return firstID;
             }
         }
 
@@ -542,10 +540,10 @@ namespace PellaZo.ORM
             using (ORMDBCommand command = new ORMDBCommand(this))
             {
                 string commandText = helper.SelectCommandText;
-                string str2 = ORMDBCommand.BuildConditionSQL(conditions, this.Config.ParameterStyle, command);
-                if ((str2 != null) && (str2.Length > 0))
+                string conditionSQL = ORMDBCommand.BuildConditionSQL(conditions, this.Config.ParameterStyle, command);
+                if ((conditionSQL != null) && (conditionSQL.Length > 0))
                 {
-                    commandText = commandText + "\r\n Where " + str2;
+                    commandText = commandText + "\r\n Where " + conditionSQL;
                 }
                 command.CommandText = commandText;
                 return this.ReadInstances(command, instanceType);
@@ -585,16 +583,16 @@ namespace PellaZo.ORM
             }
             ORMTypeMappingHelper helper = this.GetHelper(info);
             QueryConditionList list = new QueryConditionList();
-            foreach (ORMPropertyInfo info2 in info.Properties)
+            foreach (ORMPropertyInfo property in info.Properties)
             {
-                foreach (string str in conditionPropertyNames)
+                foreach (string name in conditionPropertyNames)
                 {
-                    if (string.Compare(str, info2.Name, true) == 0)
+                    if (string.Compare(name, property.Name, true) == 0)
                     {
                         QueryCondition condition = new QueryCondition();
-                        condition.FieldName = info2.RuntimeDBFieldName;
-                        condition.Name = info2.Name;
-                        condition.Value = helper.GetDBPropertyValue(context, instance, info2.Name);
+                        condition.FieldName = property.RuntimeDBFieldName;
+                        condition.Name = property.Name;
+                        condition.Value = helper.GetDBPropertyValue(context, instance, property.Name);
                         list.Add(condition);
                         break;
                     }
@@ -634,10 +632,10 @@ namespace PellaZo.ORM
                 QueryConditionList list = this.CreateConditions(context, conditionInstance, conditionPropertyNames);
                 if ((list != null) && (list.Count > 0))
                 {
-                    string str2 = ORMDBCommand.BuildConditionSQL(list, this.Config.ParameterStyle, command);
-                    if ((str2 != null) && (str2.Length > 0))
+                    string conditionSQL = ORMDBCommand.BuildConditionSQL(list, this.Config.ParameterStyle, command);
+                    if ((conditionSQL != null) && (conditionSQL.Length > 0))
                     {
-                        commandText = commandText + "\r\nWhere " + str2;
+                        commandText = commandText + "\r\nWhere " + conditionSQL;
                     }
                 }
                 command.CommandText = commandText;
@@ -680,9 +678,9 @@ namespace PellaZo.ORM
                 {
                     return false;
                 }
-                bool flag = reader.Read();
+                bool exists = reader.Read();
                 reader.Close();
-                return flag;
+                return exists;
             }
         }
 
@@ -705,10 +703,10 @@ namespace PellaZo.ORM
             {
                 throw new InvalidOperationException("KeyProperty is null");
             }
-            object obj2 = this.Buffer.GetBufferedInstance(keyValue, instanceType);
-            if (obj2 != null)
+            object instance = this.Buffer.GetBufferedInstance(keyValue, instanceType);
+            if (instance != null)
             {
-                return obj2;
+                return instance;
             }
             using (ORMDBCommand command = new ORMDBCommand(this))
             {
@@ -734,7 +732,7 @@ namespace PellaZo.ORM
                 reader.Close();
                 if ((array != null) && (array.Length > 0))
                 {
-                    obj2 = array.GetValue(0);
+                    instance = array.GetValue(0);
                     // Related objects are loaded after the reader closes, because the same command
                     // is reused for their queries.
                     if ((relationValues != null) && (relationValues.Count > 0))
@@ -743,7 +741,7 @@ namespace PellaZo.ORM
                     }
                 }
                 SetCurrentContext(null);
-                return obj2;
+                return instance;
             }
         }
 
@@ -829,56 +827,56 @@ namespace PellaZo.ORM
             ORMTypeMappingHelper helper = this.GetHelper(type);
             while (reader.Read())
             {
-                object obj2;
+                object instance;
                 // The limit is checked after Read, so one extra row may be advanced past but is
                 // not materialized.
                 if ((maxRecordCount > 0) && (list.Count >= maxRecordCount))
                 {
                     break;
                 }
-                obj2 = null;
+                instance = null;
                 if (keyProperty != null)
                 {
-                    object dBValue = helper.GetDBValue(reader, keyProperty.Name);
-                    if ((dBValue != null) && (!DBNull.Value.Equals(dBValue)))
+                    object dbKeyValue = helper.GetDBValue(reader, keyProperty.Name);
+                    if ((dbKeyValue != null) && (!DBNull.Value.Equals(dbKeyValue)))
                     {
                         // The engine-wide buffer is used when BufferLevel is Both, or when it is
                         // not None and the type itself is marked Buffered.
                         if ((this.Config.BufferLevel != ORMBufferLevel.None) && ((this.Config.BufferLevel == ORMBufferLevel.Both) || type.Buffered))
                         {
-                            obj2 = this.Buffer.GetBufferedInstance(dBValue, helper.InstanceType);
-                            if (obj2 != null)
+                            instance = this.Buffer.GetBufferedInstance(dbKeyValue, helper.InstanceType);
+                            if (instance != null)
                             {
-                                list.Add(obj2);
+                                list.Add(instance);
                                 continue;
                             }
                         }
                         // The context buffer is always consulted, so within one operation each key
                         // maps to one object even with buffering off.
-                        obj2 = context.Buffer.GetBufferedInstance(dBValue, helper.InstanceType);
-                        if (obj2 != null)
+                        instance = context.Buffer.GetBufferedInstance(dbKeyValue, helper.InstanceType);
+                        if (instance != null)
                         {
-                            list.Add(obj2);
+                            list.Add(instance);
                             continue;
                         }
                     }
                 }
                 // Rows without a key property, or with a null key, always produce new instances
                 // and are never buffered.
-                obj2 = helper.CreateInstance();
-                helper.FillInstance(context, reader, obj2, relationValues);
-                list.Add(obj2);
-                ORMPerformanceCounter.Increment("Instance");
+                instance = helper.CreateInstance();
+                helper.FillInstance(context, reader, instance, relationValues);
+                list.Add(instance);
+                ORMPerformanceCounter.Increment(ORMPerformanceCounter.Name_Instance);
                 if (keyProperty != null)
                 {
-                    object obj4 = helper.GetPropertyValue(obj2, keyProperty.Name);
-                    if ((obj4 != null) && (!DBNull.Value.Equals(obj4)))
+                    object keyValue = helper.GetPropertyValue(instance, keyProperty.Name);
+                    if ((keyValue != null) && (!DBNull.Value.Equals(keyValue)))
                     {
                         if ((this.Config.BufferLevel != ORMBufferLevel.None) && ((this.Config.BufferLevel == ORMBufferLevel.Both) || type.Buffered))
                         {
-                            this.Buffer.SaveBufferedInstance(helper.InstanceType, obj4, obj2);
+                            this.Buffer.SaveBufferedInstance(helper.InstanceType, keyValue, instance);
                         }
-                        context.Buffer.SaveBufferedInstance(helper.InstanceType, obj4, obj2);
+                        context.Buffer.SaveBufferedInstance(helper.InstanceType, keyValue, instance);
                     }
                 }
             }
@@ -891,14 +889,14 @@ namespace PellaZo.ORM
         /// </summary>
         private int ReadRelationInstance(ORMContext context, List<RelationPropertyValue> relationValues)
         {
-            int num = 0;
+            int count = 0;
             foreach (RelationPropertyValue current in relationValues)
             {
                 ORMRelationStyle runtimeStyle = current.Property.Relation.RuntimeStyle;
                 if ((runtimeStyle == ORMRelationStyle.OneToMany) || (runtimeStyle == ORMRelationStyle.OneToManyWithKeyList))
                 {
                     ORMTypeInfo type = this.Project.Types[CollectionTypeHelper.GetElementType(current.Property.PropertyType)];
-                    object obj2 = Activator.CreateInstance(current.Property.PropertyType);
+                    object collection = Activator.CreateInstance(current.Property.PropertyType);
                     MethodInfo addMethod = CollectionTypeHelper.GetAddMethod(current.Property.PropertyType);
                     ORMPropertyInfo childProperty = current.Property.Relation.ChildProperty;
                     ORMPropertyInfo keyProperty = type.KeyProperty;
@@ -922,10 +920,10 @@ namespace PellaZo.ORM
                     }
                     else if (runtimeStyle == ORMRelationStyle.OneToManyWithKeyList)
                     {
-                        ORMTypeMappingHelper helper2 = this.GetHelper(current.Property.OwnerType);
+                        ORMTypeMappingHelper helper = this.GetHelper(current.Property.OwnerType);
                         if (Util.HasContent(current.Property.CommandText))
                         {
-                            helper2.FillDBCommand(context, helper2.GetPropertyCommandText(current.Property.Name), current.Instance, current.Property.Name, current.Value);
+                            helper.FillDBCommand(context, helper.GetPropertyCommandText(current.Property.Name), current.Instance, current.Property.Name, current.Value);
                         }
                         else if (keyProperty != null)
                         {
@@ -973,64 +971,64 @@ namespace PellaZo.ORM
                     if (reader != null)
                     {
                         List<RelationPropertyValue> childRelationValues = new List<RelationPropertyValue>();
-                        Array array2 = this.InnerReadInstances(context, reader, type, childRelationValues, 0);
+                        Array children = this.InnerReadInstances(context, reader, type, childRelationValues, 0);
                         reader.Close();
-                        foreach (object obj3 in array2)
+                        foreach (object child in children)
                         {
-                            addMethod.Invoke(obj2, new object[] { obj3 });
+                            addMethod.Invoke(collection, new object[] { child });
                         }
                         // The collection is assigned even when empty, so the property never
                         // remains unset after a successful query.
-                        this.GetHelper(current.Property.OwnerType).SetPropertyValue(current.Instance, current.Property.Name, obj2);
-                        num++;
+                        this.GetHelper(current.Property.OwnerType).SetPropertyValue(current.Instance, current.Property.Name, collection);
+                        count++;
                         if (childRelationValues.Count > 0)
                         {
-                            num += this.ReadRelationInstance(context, childRelationValues);
+                            count += this.ReadRelationInstance(context, childRelationValues);
                         }
                     }
                 }
                 else if (runtimeStyle == ORMRelationStyle.OneToOne)
                 {
-                    List<RelationPropertyValue> list3 = new List<RelationPropertyValue>();
-                    object obj4 = null;
+                    List<RelationPropertyValue> childRelationValues = new List<RelationPropertyValue>();
+                    object related = null;
                     ORMTypeInfo ormType = current.Property.OwnerType;
                     ORMTypeMappingHelper mappingHelper = this.GetHelper(ormType);
                     // A buffered lookup by key is only valid when the relation has no custom
                     // command text, because otherwise the value may not be the child's key.
                     if (!Util.HasContent(current.Property.CommandText))
                     {
-                        obj4 = this.Buffer.GetBufferedInstance(current.Value, current.Property.PropertyType);
+                        related = this.Buffer.GetBufferedInstance(current.Value, current.Property.PropertyType);
                     }
-                    if (obj4 == null)
+                    if (related == null)
                     {
                         if (mappingHelper.FillDBCommand(context, mappingHelper.GetPropertyCommandText(current.Property.Name), current.Instance, current.Property.Name, current.Value))
                         {
                             this.BeforeExecuteCommand(context, context.Command);
-                            IDataReader reader2 = context.Command.ExecuteReader(CommandBehavior.SingleResult | CommandBehavior.SingleRow);
-                            if (reader2 != null)
+                            IDataReader reader = context.Command.ExecuteReader(CommandBehavior.SingleResult | CommandBehavior.SingleRow);
+                            if (reader != null)
                             {
-                                ORMTypeInfo type3 = this.Project.Types[current.Property.PropertyType];
-                                Array array3 = this.InnerReadInstances(context, reader2, type3, list3, 1);
-                                reader2.Close();
-                                if ((array3 != null) && (array3.Length > 0))
+                                ORMTypeInfo relatedType = this.Project.Types[current.Property.PropertyType];
+                                Array array = this.InnerReadInstances(context, reader, relatedType, childRelationValues, 1);
+                                reader.Close();
+                                if ((array != null) && (array.Length > 0))
                                 {
-                                    obj4 = array3.GetValue(0);
+                                    related = array.GetValue(0);
                                 }
                             }
                         }
                     }
-                    if (obj4 != null)
+                    if (related != null)
                     {
-                        this.GetHelper(current.Property.OwnerType).SetPropertyValue(current.Instance, current.Property.Name, obj4);
-                        num++;
-                        if (list3.Count > 0)
+                        this.GetHelper(current.Property.OwnerType).SetPropertyValue(current.Instance, current.Property.Name, related);
+                        count++;
+                        if (childRelationValues.Count > 0)
                         {
-                            num += this.ReadRelationInstance(context, list3);
+                            count += this.ReadRelationInstance(context, childRelationValues);
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
@@ -1053,15 +1051,15 @@ namespace PellaZo.ORM
                 ORMContext context = new ORMContext(this);
                 context.Command = command;
                 SetCurrentContext(context);
-                int num = 0;
+                int count = 0;
                 ORMTypeMappingHelper helper = this.GetHelper(ormType);
                 if (helper.PrepareUpdateCommand(context, instance))
                 {
                     this.BeforeExecuteCommand(context, context.Command);
-                    num = context.Command.ExecuteNonQuery();
+                    count = context.Command.ExecuteNonQuery();
                 }
                 SetCurrentContext(null);
-                return num;
+                return count;
             }
         }
 
@@ -1085,15 +1083,15 @@ namespace PellaZo.ORM
                 ORMContext context = new ORMContext(this);
                 context.Command = command;
                 SetCurrentContext(context);
-                int num = 0;
+                int count = 0;
                 ORMTypeMappingHelper helper = this.GetHelper(ormType);
                 if (helper.PrepareInsertCommand(context, instance))
                 {
                     this.BeforeExecuteCommand(context, context.Command);
-                    num = context.Command.ExecuteNonQuery();
+                    count = context.Command.ExecuteNonQuery();
                 }
                 SetCurrentContext(null);
-                return num;
+                return count;
             }
         }
 
@@ -1135,9 +1133,9 @@ namespace PellaZo.ORM
                 ORMContext context = new ORMContext(this);
                 context.Command = command;
                 SetCurrentContext(context);
-                object obj2 = helper.GenerateID(context);
+                object id = helper.GenerateID(context);
                 SetCurrentContext(null);
-                return obj2;
+                return id;
             }
         }
 
@@ -1157,9 +1155,9 @@ namespace PellaZo.ORM
                 ORMContext context = new ORMContext(this);
                 context.Command = command;
                 SetCurrentContext(context);
-                int num = this.InnerDelete(context, instance);
+                int count = this.InnerDelete(context, instance);
                 SetCurrentContext(null);
-                return num;
+                return count;
             }
         }
 
@@ -1175,13 +1173,13 @@ namespace PellaZo.ORM
                 throw new NotSupportedException(instance.GetType().FullName);
             }
             ORMTypeMappingHelper mappingHelper = this.GetHelper(type);
-            int num = 0;
+            int count = 0;
             if (mappingHelper.PrepareDeleteCommand(context, instance))
             {
                 this.BeforeExecuteCommand(context, context.Command);
-                num = context.Command.ExecuteNonQuery();
+                count = context.Command.ExecuteNonQuery();
             }
-            if (num > 0)
+            if (count > 0)
             {
                 // Removes the deleted instance so later reads do not return it from the engine
                 // buffer.
@@ -1202,7 +1200,7 @@ namespace PellaZo.ORM
                             object child = mappingHelper.GetPropertyValue(instance, info.Name);
                             if (child != null)
                             {
-                                num += this.InnerDelete(context, child);
+                                count += this.InnerDelete(context, child);
                             }
                             continue;
                         }
@@ -1215,14 +1213,14 @@ namespace PellaZo.ORM
                             {
                                 foreach (object child in (IEnumerable)propertyValue)
                                 {
-                                    num += this.InnerDelete(context, child);
+                                    count += this.InnerDelete(context, child);
                                 }
                             }
                         }
                     }
                 }
             }
-            return num;
+            return count;
         }
 
         /// <summary>
