@@ -5,11 +5,9 @@ using System.Collections;
 
 namespace PellaZo.ORM
 {
-    using System;
     using System.IO;
     using System.Xml;
     using System.Xml.Serialization;
-    using System.Collections;
     using System.Data;
 
     /// <summary>
@@ -117,9 +115,9 @@ namespace PellaZo.ORM
             }
             else if( type.IsArray )
             {
-                Type elementTypeName = type.GetElementType();
+                Type elementType = type.GetElementType();
                 // Arrays recurse on the element type, so int[][] becomes System.Int32[][].
-                typeName = ToTypeNameCode( elementTypeName , fullName ) + "[]";
+                typeName = ToTypeNameCode( elementType , fullName ) + "[]";
             }
             else
             {
@@ -811,7 +809,7 @@ namespace PellaZo.ORM
                         PellaZo.ORM.DOM.ORMRelationInfo relation = pi.Relation;
                         Type propertyType = pi.PropertyType;
 
-                        bool existDBValueProeprty = false;
+                        bool existDBValueProperty = false;
                         if( relation != null )
                         {
                             if( relation.RuntimeStyle == ORMRelationStyle.OneToManyWithKeyList || relation.RuntimeStyle == ORMRelationStyle.OneToOne )
@@ -821,7 +819,7 @@ namespace PellaZo.ORM
                                     // Holds the raw key read from the row until the related record
                                     // is first requested.
                                     writer.WriteLine( "        internal object DBValue_" + pi.Name + " = null;" );
-                                    existDBValueProeprty = true;
+                                    existDBValueProperty = true;
                                 }
                             }
                         }
@@ -836,7 +834,7 @@ namespace PellaZo.ORM
                         writer.WriteLine( "        {" );
                         writer.WriteLine( "            get" );
                         writer.WriteLine( "            {" );
-                        if( existDBValueProeprty )
+                        if( existDBValueProperty )
                         {
                             // Loads only once, while the base value is null, an engine is
                             // attached, and a real key was read. A null or DBNull key leaves the

@@ -257,12 +257,12 @@ namespace PellaZo.ORM
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                _ChangedHandler = (EventHandler)System.Delegate.Combine(_ChangedHandler, value);
+                _ChangedHandler += value;
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                _ChangedHandler = (EventHandler)System.Delegate.Remove(_ChangedHandler, value);
+                _ChangedHandler -= value;
             }
         }
 
@@ -332,9 +332,9 @@ namespace PellaZo.ORM
         {
             if (myRecordStates.ContainsKey(instance))
             {
-                System.Data.DataRowState obstate = myRecordStates[instance];
+                System.Data.DataRowState state = myRecordStates[instance];
 
-                if (obstate == DataRowState.Added)//状态为新增并且该记录存在，表示可以丢弃该更新
+                if (state == DataRowState.Added)//状态为新增并且该记录存在，表示可以丢弃该更新
                 {
                     myRecordStates.Remove(instance);
                 }

@@ -80,13 +80,11 @@ namespace PellaZo.ORM.DOM
                     {
                         pType = CollectionTypeHelper.GetElementType(p.PropertyType);
                     }
-                    ORMTypeInfo i = Types[pType];
-                    if (i == null)
+                    if (Types[pType] == null)
                     {
-                        i = InnerAddType(pType);
+                        InnerAddType(pType);
                     }
                 }
-                continue;
             }
             return type;
         }

@@ -72,11 +72,11 @@ namespace PellaZo.ORM.DOM
 					{
 						if (RuntimeStyle == ORMRelationStyle.OneToOne)
 						{
-							propInfo = OwnerProperty; ;
+							propInfo = OwnerProperty;
 						}
 						else
 						{
-							propInfo =  OwnerProperty.OwnerType.KeyProperty;;
+							propInfo =  OwnerProperty.OwnerType.KeyProperty;
 						}
 					}
 					return propInfo;
@@ -85,7 +85,7 @@ namespace PellaZo.ORM.DOM
 				{
 					if (RuntimeStyle == ORMRelationStyle.OneToOne)
 					{
-						return OwnerProperty; ;
+						return OwnerProperty;
 					}
 					return OwnerProperty.OwnerType.KeyProperty;
 				}

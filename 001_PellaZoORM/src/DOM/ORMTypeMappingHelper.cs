@@ -209,11 +209,10 @@ namespace PellaZo.ORM.DOM
                 {
                     if( prop.Relation.ChildProperty != null && obj != null ) 
                     {
-                        ORMTypeMappingHelper dummy = context.Framework.GetHelper( obj.GetType() );
-                        if( dummy != null )
+                        ORMTypeMappingHelper helper = context.Framework.GetHelper( obj.GetType() );
+                        if( helper != null )
                         {
-                            object val = dummy.GetPropertyValue( obj , prop.Relation.ChildProperty.Name );
-                            return val ;
+                            return helper.GetPropertyValue( obj , prop.Relation.ChildProperty.Name );
                         }
                         else
                         {
@@ -224,8 +223,7 @@ namespace PellaZo.ORM.DOM
                 else if( style == ORMRelationStyle.OneToMany )
                 {
                     ORMPropertyInfo pinfo = prop.Relation.ParentProperty ;
-                    object val = GetPropertyValue( instance , pinfo.Name  );
-                    return val ;
+                    return GetPropertyValue( instance , pinfo.Name  );
                 }
                 else if( style == ORMRelationStyle.OneToManyWithKeyList )
                 {
@@ -238,9 +236,8 @@ namespace PellaZo.ORM.DOM
                         {
                             sb.Append(",");
                         }
-                        ORMTypeMappingHelper dummy = context.Framework.GetHelper( o.GetType() );
-                        object val = dummy.GetPropertyValue( o  , pinfo.Name );
-                        sb.Append( val );
+                        ORMTypeMappingHelper helper = context.Framework.GetHelper( o.GetType() );
+                        sb.Append( helper.GetPropertyValue( o  , pinfo.Name ) );
                     }
                     return sb.ToString( );
                 }
@@ -408,14 +405,14 @@ namespace PellaZo.ORM.DOM
                 return DBNull.Value ;
             }
             StringBuilder sb = new StringBuilder( );
-            ORMTypeMappingHelper dummy = null ;
+            ORMTypeMappingHelper helper = null ;
             foreach( object o in values )
             {
-                if( dummy == null )
+                if( helper == null )
                 {
-                    dummy = context.Framework.GetHelper( o.GetType() );
+                    helper = context.Framework.GetHelper( o.GetType() );
                 }
-                object val = dummy.GetPropertyValue( o , fieldName );
+                object val = helper.GetPropertyValue( o , fieldName );
                 if( val != null && !System.DBNull.Value.Equals( val ) )
                 {
                     if( sb.Length > 0 )

@@ -200,9 +200,8 @@ namespace PellaZo.ORM.DOM
                     // The result looks like "<child select> Where ORDER_ID = [%@Id%]". The
                     // bracketed marker names the parent property and is left for a later step to
                     // fill in, not for the database.
-                    string cmdText = childType.GetSelectCommandText() + " Where " + childProperty.DBFieldName
+                    return childType.GetSelectCommandText() + " Where " + childProperty.DBFieldName
                         + " = [%@" + parent.Name +"%]";
-                    return cmdText;
                 }
                 else
                 {
@@ -349,8 +348,7 @@ namespace PellaZo.ORM.DOM
             if (fieldCommand.Length > 0)
             {
 
-                String CommandText = "Insert Into " + this.ORMType.TableName + " ( " + fieldCommand.ToString() + " )\r\n Values ( " + valueCommand.ToString() + " )";
-                context.Command.CommandText = CommandText;
+                context.Command.CommandText = "Insert Into " + this.ORMType.TableName + " ( " + fieldCommand.ToString() + " )\r\n Values ( " + valueCommand.ToString() + " )";
                 return true;
             }
             else

@@ -150,8 +150,7 @@ namespace PellaZo.DataSourceDom
             {
                 DataSourceUtil.DebugPrintCommandInfo( "Data updater" ,command );
             }
-            int intRowAffected = command.ExecuteNonQuery();
-            return intRowAffected ;
+            return command.ExecuteNonQuery();
         }
     }
 }

@@ -28,9 +28,7 @@ namespace PellaZo.DataSourceDom
 
             bindFieldName = bindFieldName.Trim();
             keyFieldName = keyFieldName.Trim();
-            int index;
-
-            index = bindFieldName.IndexOf('.');
+            int index = bindFieldName.IndexOf('.');
             if( index > 0 )
             {
                 string tableName = bindFieldName.Substring(0,index).Trim();
