@@ -413,14 +413,14 @@ Where CustomerID = @CustomerID";
                   Instance.Customer = this;
                   // The engine returns an untyped Array, so items are copied into a typed list for
                   // the Orders property.
-                  System.Array Roles = _Work.ReadInstancesByCondition(Instance , new string[] { "Customer" }) ;
+                  System.Array FoundOrders = _Work.ReadInstancesByCondition(Instance , new string[] { "Customer" }) ;
 
-                  List<OrderClass> NewRoles = new List<OrderClass>();
-                  foreach (OrderClass Item in Roles) {
-                     NewRoles.Add(Item);
+                  List<OrderClass> NewOrders = new List<OrderClass>();
+                  foreach (OrderClass Item in FoundOrders) {
+                     NewOrders.Add(Item);
                   }
 
-                  base.Orders = NewRoles ; 
+                  base.Orders = NewOrders ; 
                }
 
                return base.Orders;

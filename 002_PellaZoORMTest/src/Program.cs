@@ -18,8 +18,7 @@ namespace PellaZo.ORM.Test {
 
        public static System.Data.IDbConnection CreateConnection() {
           //创建MS Access 数据库连接对象 
-         OleDbConnection Conn = new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"" + Path.Combine(Application.StartupPath , "SkyDemo.mdb" ) + "\"");
-         return Conn;
+         return new OleDbConnection("Provider=Microsoft.Jet.OLEDB.4.0;Data Source=\"" + Path.Combine(Application.StartupPath , "SkyDemo.mdb" ) + "\"");
        }
 
        private static ORMEngine myORM = null;
