@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L8 binding source.
+    /// Binding source.
     /// </summary>
     public class BindingSourceTests : DatabaseTests {
         public BindingSourceTests(SkyDemoDatabase database) : base(database) {

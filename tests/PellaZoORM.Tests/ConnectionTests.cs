@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L9 connections and events, L10 debug mode.
+    /// Connections and events, debug mode.
     /// </summary>
     public class ConnectionTests : DatabaseTests {
         public ConnectionTests(SkyDemoDatabase database) : base(database) {

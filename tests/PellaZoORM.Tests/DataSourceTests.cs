@@ -7,7 +7,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L12 UpdateValueExecuter, L14 ORMDataBase and ORMPerformanceCounter.
+    /// UpdateValueExecuter, ORMDataBase and ORMPerformanceCounter.
     /// </summary>
     public class DataSourceTests : DatabaseTests {
         public DataSourceTests(SkyDemoDatabase database) : base(database) {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// The demo program: P1 start, P2 read all customers, P3 a customer's orders.
+    /// The demo program: start, read all customers, a customer's orders.
     /// </summary>
     public class DemoProgramTests : DatabaseTests {
         private static readonly Type Program = typeof(frmMain).Assembly.GetType("PellaZo.ORM.Test.Program");

@@ -11,7 +11,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L2 generated helpers, L13 code generator, UpdateValueInfo.Create.
+    /// Generated helpers, the code generator, UpdateValueInfo.Create.
     /// </summary>
     public class HelperTests {
         [Fact]

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L1 map classes, L11 project model.
+    /// Map classes, the project model.
     /// </summary>
     public class MappingTests {
         [Fact]

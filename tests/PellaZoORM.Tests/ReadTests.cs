@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L4 read.
+    /// Read.
     /// </summary>
     public class ReadTests : DatabaseTests {
         public ReadTests(SkyDemoDatabase database) : base(database) {

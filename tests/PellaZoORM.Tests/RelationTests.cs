@@ -6,7 +6,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L5 relations.
+    /// Relations.
     /// </summary>
     public class RelationTests : DatabaseTests {
         public RelationTests(SkyDemoDatabase database) : base(database) {

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// L6 write.
+    /// Write.
     /// </summary>
     public class WriteTests : DatabaseTests {
         public WriteTests(SkyDemoDatabase database) : base(database) {
