@@ -8,7 +8,7 @@ using Xunit;
 
 namespace PellaZoORM.Tests {
     /// <summary>
-    /// A fresh copy of the SkyDemo data, made from 002's SkyDemo.sql, for one test class.
+    /// A fresh copy of the SkyDemo data, made from the demo program's SkyDemo.sql, for one test class.
     /// </summary>
     public class SkyDemoDatabase : IDisposable {
         public readonly string FileName = Path.Combine(Path.GetTempPath(), "SkyDemo" + Guid.NewGuid().ToString("N") + ".mdb");
